@@ -50,9 +50,9 @@ namespace XBeeController.Tests {
 
 		[Fact]
 		public void SetsParameterAndReportsRefusal() {
-			Assert.Empty(this.XBee.Send(ATCmd.ID, new byte[] { 0x12, 0x34 }, 1000));
+			Assert.Empty(this.XBee.Send(ATCmd.ID, new byte[] { 0x12, 0x03 }, 1000));
 			Assert.Equal("OK", this.XBee.LastResponse);
-			Assert.Equal(new byte[] { 0x12, 0x34 }, this.XBee.Send(ATCmd.ID, null, 1000));
+			Assert.Equal(new byte[] { 0x12, 0x03 }, this.XBee.Send(ATCmd.ID, null, 1000));
 			Assert.Empty(this.XBee.Send(ATCmd.VR, null, 1000));
 			Assert.Equal("ERROR", this.XBee.LastResponse);
 			Assert.Null(this.XBee.Send(ATCmd.ID, null, 0));
