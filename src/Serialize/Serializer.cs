@@ -29,15 +29,13 @@ namespace Serialize {
 		internal static T Deserialize<T>(string fileName) {
 			// Reading a missing file throws here; callers must handle the IO exception.
 			var serializedString = File.ReadAllText(fileName);
-			var deserializedValue = JsonConvert.DeserializeObject<T>(serializedString);
-			return deserializedValue;
+			return JsonConvert.DeserializeObject<T>(serializedString);
 		}
 
 		/// <summary>
 		/// A null instance yields a null array rather than the bytes of a JSON null.
 		/// </summary>
 		public static byte[] Serialize<T>(T t) {
-			if (t == null) return null;
 			if (t == null) return null;
 			var serializedString = JsonConvert.SerializeObject(t);
 			return Encoding.UTF8.GetBytes(serializedString);
