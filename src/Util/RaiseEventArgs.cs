@@ -10,11 +10,8 @@ namespace Util {
 		/// <param name="sender">送信元オブジェクト</param>
 		/// <param name="a">引数</param>
 		public static void RaiseEvent<TEventArgs>(EventHandler<TEventArgs> e, object sender, TEventArgs a) where TEventArgs : EventArgs {
-			// Copying to a local means a handler unsubscribing mid-call cannot null the delegate
-			// being walked.
-			EventHandler<TEventArgs> toCall = e;
-			if(toCall != null) {
-				foreach(var d in toCall.GetInvocationList()) {
+			if(e != null) {
+				foreach(var d in e.GetInvocationList()) {
 					var eh = (EventHandler<TEventArgs>)d;
 					// Handlers owned by a UI control are marshalled to its thread; a throwing
 					// handler is swallowed so later handlers still run.
