@@ -24,8 +24,7 @@ namespace XBeeController {
 				System.Threading.Thread.Sleep(1100);
 				res = mPort.ReadExisting();
 			}
-			if(res.Equals("OK\r")) return true;
-			else return false;
+			return res.Equals("OK\r");
 		}
 		public event EventHandler<Util.ReadOnlyEventArgs<string[]>> OnND;
 		public string LastResponse { get { return mLastRes; } }
@@ -54,7 +53,7 @@ namespace XBeeController {
 			// Each read below throws TimeoutException if no character arrives within this many
 			// milliseconds.
 			mPort.ReadTimeout = timeout;
-			for(char charValue = '?'; (ushort)(charValue = (char)mPort.ReadChar()) != (ushort)'\r';)
+			for(char charValue = '?'; (charValue = (char)mPort.ReadChar()) != '\r';)
 				writeBuf.Append(charValue);
 			this.mLastRes = writeBuf.ToString();
 			if(mLastRes.Equals("OK") || mLastRes.Equals("ERROR")) {
@@ -76,7 +75,7 @@ namespace XBeeController {
 						devinfoSet.Add(writeBuf.ToString());
 						writeBuf.Clear();
 					}
-					for(char charValue = '?'; (ushort)(charValue = (char)mPort.ReadChar()) != (ushort)'\r';)
+					for(char charValue = '?'; (charValue = (char)mPort.ReadChar()) != '\r';)
 						writeBuf.Append(charValue);
 				}
 				res = new byte[0];
